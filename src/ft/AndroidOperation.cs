@@ -135,14 +135,13 @@ namespace BCTP.ft
                     // the record.
                     if (!imageFileExists)
                     {
-                        bcImage.MakeBCImageFile(line, ImagesFile);
+                        imageFileExists = bcImage.MakeBCImageFile(line, ImagesFile);
                     }
                     imageFileExists2 = Util.CreateImageFile(line.imageFilePath2, ImagesFile2);
 
                     bcImageOperation.ConvBCImage(ImagesFile);
                     if (imageFileExists)
                     {
-                        bcImageOperation.ConvBCImage(ImagesFile);
                         string cnvFile = ImagesFile + Resources.BCImageExtension;
                         if (File.Exists(cnvFile))
                         {

@@ -5,9 +5,9 @@ using BCTP.common;
 namespace BCTP.ft
 {
     /// <summary>
-    /// ファイル転送処理クラス。
+    /// ファイル転送処理クラス。FtpDialogからはBCTP.ftp.Transferとして使われる。
     /// </summary>
-    class FtTransfer : Transfer
+    class FtTransfer : Transfer, BCTP.ftp.Transfer
     {
         BackgroundWorker backgroundWorker;
         FtUtil ftUtil;

@@ -1,4 +1,3 @@
-using log4net.spi;
 using System.IO;
 using log4net;
 using System.Reflection;

@@ -277,6 +277,20 @@ namespace BCTP.ftp
                 return;
             }
 
+            // Android端末へは選択したフォルダにコピーする。件数・IP・Pingのチェックは行わない。
+            if (BCTP.Properties.Settings.Default.Destination == Destination.Android)
+            {
+                String devicePath = SelectSavePath();
+                if (devicePath == "")
+                {
+                    return;
+                }
+                BCTP.ft.FtUtil ftUtil = new BCTP.ft.FtUtil(devicePath, this.backgroundWorker);
+                this.transfer = new BCTP.ft.FtTransfer(csvRecords, this.backgroundWorker, ftUtil);
+                StartTransfer();
+                return;
+            }
+
             // 最大送信数チェック
             if (BCTP.Properties.Settings.Default.MaxTransferCountToiPhone < csvRecords.Count)
             {
@@ -313,14 +327,21 @@ namespace BCTP.ftp
                 return;
             }
 
-            this.progressBar.Value = 0;
-
             Uri uri = new Uri("ftp://" + ipAddress + ":" + port + "/");
             FtpUtil ftpUtil = new FtpUtil(uri, this.backgroundWorker);
 
             // A new transfer is built for each start, so no state carries over from a cancelled or
             // failed run.
             this.transfer = new FtpTransfer(csvRecords, this.backgroundWorker, ftpUtil);
+            StartTransfer();
+        }
+
+        /// <summary>
+        /// 転送開始 (転送中は転送ボタンがキャンセルになる)
+        /// </summary>
+        private void StartTransfer()
+        {
+            this.progressBar.Value = 0;
 
             //メッセージ変更
             this.transferButton.Text = BCTP.Properties.Resources.MessageEndTrans;

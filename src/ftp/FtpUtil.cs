@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Diagnostics;
-using log4net.spi;
 using System.IO;
 using log4net;
 using System.Reflection;
