@@ -8,20 +8,21 @@ set -e
 resx="$(dirname "$0")/../src/Properties/Resources.resx"
 value() { grep -A1 "<data name=\"$1\"" "$resx" | sed -n 's/.*<value>\(.*\)<\/value>.*/\1/p'; }
 pidfile=/tmp/bctp-ftp.pid
+log=/tmp/bctp-ftp.log
 case "$1" in
   start)
     address=${2:-127.0.0.2}
     folder=${3:-/tmp/bctp-ftp}
-    mkdir -p "$folder"; : > /tmp/bctp-ftp.log
+    mkdir -p "$folder"; : > "$log"
     /usr/bin/python3 -m pyftpdlib -i "$address" -p "$(value Port)" -u "$(value UserName)" \
-      -P "$(value Password)" -w -d "$folder" > /tmp/bctp-ftp.log 2>&1 &
+      -P "$(value Password)" -w -d "$folder" > "$log" 2>&1 &
     echo $! > "$pidfile"
     for i in $(seq 50); do
-      grep -q "starting FTP server" /tmp/bctp-ftp.log && { echo "FTP server on $address, receiving into $folder"; exit 0; }
+      grep -q "starting FTP server" "$log" && { echo "FTP server on $address, receiving into $folder"; exit 0; }
       kill -0 "$(cat "$pidfile")" 2>/dev/null || break
       sleep 0.2
     done
-    cat /tmp/bctp-ftp.log; exit 1 ;;
+    cat "$log"; exit 1 ;;
   stop)
     [ -f "$pidfile" ] && kill "$(cat "$pidfile")" 2>/dev/null; rm -f "$pidfile" ;;
   *)

@@ -35,7 +35,7 @@ namespace java.util.zip
     /// <summary>
     /// ZIP出力ストリーム。close で下位のストリームも閉じる。
     /// </summary>
-    public class ZipOutputStream : OutputStream
+    public class ZipOutputStream
     {
         private readonly ICSharpCode.SharpZipLib.Zip.ZipOutputStream zip;
 
@@ -43,7 +43,6 @@ namespace java.util.zip
         private int method = 8;
 
         public ZipOutputStream(OutputStream output)
-            : base(output.stream)
         {
             zip = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(output.stream);
         }

@@ -1,6 +1,7 @@
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Text;
 using BCTP.common;
 using Xunit;
 
@@ -12,6 +13,11 @@ namespace BCTP.Tests
     public class ConsoleTests
     {
         readonly string folder = Cards.NewFolder();
+
+        public ConsoleTests()
+        {
+            Cards.WriteScan(folder + "front.jpg", Color.White, ImageFormat.Jpeg);
+        }
 
         string Csv(string name, int rows, int columns, string image)
         {
@@ -27,7 +33,6 @@ namespace BCTP.Tests
         [InlineData(21, "-n", "YMFP", "-v", "10")]
         public void GoodCsvOpensTheTransferDialogAndCloseGivesMinusOne(int columns, params string[] options)
         {
-            Cards.WriteScan(folder + "front.jpg", System.Drawing.Color.White, System.Drawing.Imaging.ImageFormat.Jpeg);
             string csv = Csv("cards.csv", 2, columns, folder + "front.jpg");
 
             Assert.Equal(-1, Cards.StartAndClose(new[] { "-csv", csv }.Concat(options).ToArray()));
@@ -36,7 +41,6 @@ namespace BCTP.Tests
         [Fact]
         public void EachFaultInTheArgumentsOrTheCsvHasItsCode()
         {
-            Cards.WriteScan(folder + "front.jpg", System.Drawing.Color.White, System.Drawing.Imaging.ImageFormat.Jpeg);
             string good = Csv("good.csv", 1, 16, folder + "front.jpg");
             int max = Properties.Settings.Default.MaxTransferCountToiPhone;
 

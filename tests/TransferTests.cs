@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -19,7 +20,7 @@ namespace BCTP.Tests
     {
         readonly string folder = Cards.NewFolder();
 
-        static RunWorkerCompletedEventArgs ToIPhone(string address, System.Collections.Generic.List<BcInfo> cards)
+        static RunWorkerCompletedEventArgs ToIPhone(string address, List<BcInfo> cards)
         {
             Uri uri = new Uri("ftp://" + address + ":" + Properties.Resources.Port + "/");
             return Cards.Run(worker => new FtpTransfer(cards, worker, new FtpUtil(uri, worker)));
