@@ -20,13 +20,19 @@ namespace BCTP
             foreach (Process p in ps)
             {
                 // Matching on the module path keeps a different program that shares the process
-                // name from being chosen. Reading MainModule can throw for processes this user
-                // cannot access.
-                if ( p.Id != ExpProcess.Id  && p.MainModule.FileName == ExpProcess.MainModule.FileName)  
+                // name from being chosen. A process this user cannot access (another user's, or
+                // elevated) throws on MainModule and is skipped.
+                try
                 {
-                    //同じ実行ファイルの別プロセスを見つける
-                    GetProcess = p;
-                    break;
+                    if ( p.Id != ExpProcess.Id  && p.MainModule.FileName == ExpProcess.MainModule.FileName)  
+                    {
+                        //同じ実行ファイルの別プロセスを見つける
+                        GetProcess = p;
+                        break;
+                    }
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
                 }
             }
 

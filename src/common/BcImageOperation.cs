@@ -38,12 +38,11 @@ namespace BCTP.common
                         if (SrcBmp2.Width < SrcBmp2.Height)
                         {
                             // The back is turned to match the front's orientation and is then
-                            // stretched to the front's size. The frame still uses the back's own
-                            // size after rotation.
+                            // stretched to the front's size, and framed at that size.
                             SrcBmp2.RotateFlip(RotateFlipType.Rotate90FlipNone);
                         }
                         DrowBmp.DrawImage(SrcBmp2, 0, SrcBmp.Height + 10, SrcBmp.Width, SrcBmp.Height);
-                        DrowBmp.DrawRectangle(PenExp, 1, SrcBmp.Height + 10 + 1, SrcBmp2.Width - 2, SrcBmp2.Height - 2);
+                        DrowBmp.DrawRectangle(PenExp, 1, SrcBmp.Height + 10 + 1, SrcBmp.Width - 2, SrcBmp.Height - 2);
                     }
                     else
                     {
@@ -52,7 +51,7 @@ namespace BCTP.common
                             SrcBmp2.RotateFlip(RotateFlipType.Rotate90FlipNone);
                         }
                         DrowBmp.DrawImage(SrcBmp2, SrcBmp.Width + 10, 0, SrcBmp.Width, SrcBmp.Height);
-                        DrowBmp.DrawRectangle(PenExp, SrcBmp.Width + 10 + 1, 1, SrcBmp2.Width - 2, SrcBmp2.Height - 2);
+                        DrowBmp.DrawRectangle(PenExp, SrcBmp.Width + 10 + 1, 1, SrcBmp.Width - 2, SrcBmp.Height - 2);
                     }
                 }
             }

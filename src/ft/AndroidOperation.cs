@@ -142,6 +142,7 @@ namespace BCTP.ft
                     bcImageOperation.ConvBCImage(ImagesFile);
                     if (imageFileExists)
                     {
+                        bcImageOperation.ConvBCImage(ImagesFile);
                         string cnvFile = ImagesFile + Resources.BCImageExtension;
                         if (File.Exists(cnvFile))
                         {

@@ -317,6 +317,7 @@ namespace BCTP.ftp
             // or the ping times out.
             System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
             System.Net.NetworkInformation.PingReply pingReply = ping.Send(ipAddress);
+            ping.Dispose();
 
             if (!pingReply.Status.Equals(IPStatus.Success))
             {

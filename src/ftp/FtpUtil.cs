@@ -72,6 +72,7 @@ namespace BCTP.ftp
             ftpReq.Timeout = TIME_OUT;
             // ZIPファイルをアップロード
             Stream reqStrm = null;
+            Boolean completed = false;
             try
             {
                 reqStrm = ftpReq.GetRequestStream();
@@ -102,9 +103,16 @@ namespace BCTP.ftp
                     // An empty file breaks out on the first read, before any division.
                     backgroundWorker.ReportProgress(80 + (((readLength) * 20) / allLength));
                 }
+                completed = true;
             }
             finally
             {
+                // On cancel or error the upload is aborted, so the server does not take the partial
+                // file as sent, and no response is read that could hide the original exception.
+                if (!completed)
+                {
+                    ftpReq.Abort();
+                }
                 if (reqStrm != null)
                 {
                     // Close errors are ignored so the server response below is still read.
@@ -118,9 +126,12 @@ namespace BCTP.ftp
                 }
 
                 // FTP通信ステータスをログへ記録する。
-                FtpWebResponse FtpRes = (FtpWebResponse)ftpReq.GetResponse();
-                logger.Debug(FtpRes.StatusCode + ": " + FtpRes.StatusDescription);
-                FtpRes.Close();
+                if (completed)
+                {
+                    FtpWebResponse FtpRes = (FtpWebResponse)ftpReq.GetResponse();
+                    logger.Debug(FtpRes.StatusCode + ": " + FtpRes.StatusDescription);
+                    FtpRes.Close();
+                }
             }
 
             return true;
@@ -216,8 +227,10 @@ namespace BCTP.ftp
             }
 
             IPAddress ipAddress;
-            // TryParse also accepts IPv6 addresses.
-            return IPAddress.TryParse(str, out ipAddress);
+            // TryParse also accepts IPv6 addresses. It reads an IPv4 address of fewer than four parts
+            // as well ("192.168.1" as 192.168.0.1), so such input is refused here.
+            return IPAddress.TryParse(str, out ipAddress)
+                && (ipAddress.AddressFamily != System.Net.Sockets.AddressFamily.InterNetwork || str.Split('.').Length == 4);
         }
 
         /**
