@@ -6,7 +6,7 @@ namespace BCTP.common
     class BcImageOperation
     {
         //名刺合成
-        public Bitmap ConsolidationIgame(Bitmap SrcBmp, Bitmap SrcBmp2)
+        public Bitmap ConsolidationImage(Bitmap SrcBmp, Bitmap SrcBmp2)
         {
             int PlusWidht = SrcBmp.Width;
             int PlusHeight = SrcBmp.Height;

@@ -39,12 +39,12 @@ namespace BCTP.ft
         public AndroidOperation(BackgroundWorker backgroundWorker, DoWorkEventArgs eventArgs, FtUtil ftUtil)
         {
             // When the UI culture is exactly ja-JP it is replaced with neutral ja for this thread.
-            System.Globalization.CultureInfo currentInfo = System.Globalization.CultureInfo.GetCultureInfo("ja");
-            System.Globalization.CultureInfo resourceInfo = System.Globalization.CultureInfo.GetCultureInfo("ja-JP");
-            System.Globalization.CultureInfo localCultureInfo = System.Threading.Thread.CurrentThread.CurrentUICulture;
-            if (localCultureInfo.Equals(resourceInfo))
+            System.Globalization.CultureInfo jaCultureInfo = System.Globalization.CultureInfo.GetCultureInfo("ja");
+            System.Globalization.CultureInfo jaJPCultureInfo = System.Globalization.CultureInfo.GetCultureInfo("ja-JP");
+            System.Globalization.CultureInfo curCultureInfo = System.Threading.Thread.CurrentThread.CurrentUICulture;
+            if (curCultureInfo.Equals(jaJPCultureInfo))
             {
-                System.Threading.Thread.CurrentThread.CurrentUICulture = currentInfo;
+                System.Threading.Thread.CurrentThread.CurrentUICulture = jaCultureInfo;
             }
             this.backgroundWorker = backgroundWorker;
             this.eventArgs = eventArgs;

@@ -231,12 +231,12 @@ namespace BCTP.ftp
             // The thread's UI culture is switched from ja-JP to neutral "ja" before
             // InitializeComponent, so ApplyResources looks up resources under "ja". The change is
             // not undone when the dialog closes.
-            System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.GetCultureInfo("ja");
-            System.Globalization.CultureInfo jp = System.Globalization.CultureInfo.GetCultureInfo("ja-JP");
-            System.Globalization.CultureInfo temp = System.Threading.Thread.CurrentThread.CurrentUICulture;
-            if (temp.Equals(jp))
+            System.Globalization.CultureInfo jaCultureInfo = System.Globalization.CultureInfo.GetCultureInfo("ja");
+            System.Globalization.CultureInfo jaJPCultureInfo = System.Globalization.CultureInfo.GetCultureInfo("ja-JP");
+            System.Globalization.CultureInfo curCultureInfo = System.Threading.Thread.CurrentThread.CurrentUICulture;
+            if (curCultureInfo.Equals(jaJPCultureInfo))
             {
-                System.Threading.Thread.CurrentThread.CurrentUICulture = ci;
+                System.Threading.Thread.CurrentThread.CurrentUICulture = jaCultureInfo;
             }
             InitializeComponent();
 
@@ -244,9 +244,9 @@ namespace BCTP.ftp
             // These handlers are attached here, not in InitializeComponent. Both workers drive the
             // same progress bar.
             this.backgroundWorker.ProgressChanged += new ProgressChangedEventHandler(this.backgroundWorker_ProgressChanged);
-            this.backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.fbackgroundWorker_RunWorkerCompleted);
+            this.backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.backgroundWorker_RunWorkerCompleted);
             this.backgroundZipWorker.ProgressChanged += new ProgressChangedEventHandler(this.backgroundZipWorker_ProgressChanged);
-            this.backgroundZipWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.fbackgroundZipWorker_RunWorkerCompleted);
+            this.backgroundZipWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.backgroundZipWorker_RunWorkerCompleted);
 
             //IP初期表示
             SplitAndSetIpText(FtpDialog.inputIpAddress);
@@ -410,7 +410,7 @@ namespace BCTP.ftp
         /// 終了メッセージを表示
         /// </remarks>
         /// </summary>
-        private void fbackgroundZipWorker_RunWorkerCompleted(object sender,
+        private void backgroundZipWorker_RunWorkerCompleted(object sender,
             RunWorkerCompletedEventArgs eventArgs)
         {
             // The zip save never changes the transfer button's text, so, unlike after a transfer,
@@ -484,7 +484,7 @@ namespace BCTP.ftp
         /// 終了メッセージを表示
         /// </remarks>
         /// </summary>
-        private void fbackgroundWorker_RunWorkerCompleted(object sender,
+        private void backgroundWorker_RunWorkerCompleted(object sender,
             RunWorkerCompletedEventArgs eventArgs)
         {
             this.transferButton.Enabled = true;

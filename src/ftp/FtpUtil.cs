@@ -236,7 +236,7 @@ namespace BCTP.ftp
         /**
          * localhostのIPアドレスか否かチェックする。
         */
-        public bool IsLolocalHost()
+        public bool IsLocalHost()
         {
             // A plain substring test on the whole URI. Other loopback forms such as localhost do
             // not count.

@@ -45,12 +45,12 @@ namespace BCTP.ftp
         {
             // When the UI culture is exactly ja-JP it is replaced with neutral ja for this thread.
             // Any other culture, including neutral ja itself, is left unchanged.
-            System.Globalization.CultureInfo currentInfo = System.Globalization.CultureInfo.GetCultureInfo("ja");
-            System.Globalization.CultureInfo resourceInfo = System.Globalization.CultureInfo.GetCultureInfo("ja-JP");
-            System.Globalization.CultureInfo localCultureInfo = System.Threading.Thread.CurrentThread.CurrentUICulture;
-            if (localCultureInfo.Equals(resourceInfo))
+            System.Globalization.CultureInfo jaCultureInfo = System.Globalization.CultureInfo.GetCultureInfo("ja");
+            System.Globalization.CultureInfo jaJPCultureInfo = System.Globalization.CultureInfo.GetCultureInfo("ja-JP");
+            System.Globalization.CultureInfo curCultureInfo = System.Threading.Thread.CurrentThread.CurrentUICulture;
+            if (curCultureInfo.Equals(jaJPCultureInfo))
             {
-                System.Threading.Thread.CurrentThread.CurrentUICulture = currentInfo;
+                System.Threading.Thread.CurrentThread.CurrentUICulture = jaCultureInfo;
             }
             this.backgroundWorker = backgroundWorker;
             this.eventArgs = eventArgs;
@@ -214,7 +214,7 @@ namespace BCTP.ftp
 
                 // 接続チェック
                 state = 3;
-                if (!ftpUtil.IsLolocalHost())
+                if (!ftpUtil.IsLocalHost())
                 {
                     // The listing only probes the connection. A WebException here is reported as
                     // code 200.
@@ -223,7 +223,7 @@ namespace BCTP.ftp
 
                 // 転送実行
                 state = 4;
-                if (!ftpUtil.IsLolocalHost())
+                if (!ftpUtil.IsLocalHost())
                 {
                     Boolean ret;
                     ret = ftpUtil.UploadFile(sendFile);
@@ -260,7 +260,7 @@ namespace BCTP.ftp
 
                 // For a remote target the ZIP is deleted on every exit path; for localhost it is
                 // kept.
-                if (!ftpUtil.IsLolocalHost())
+                if (!ftpUtil.IsLocalHost())
                 {
                     File.Delete(sendFile);
                 }
@@ -275,9 +275,9 @@ namespace BCTP.ftp
         {
             try
             {
-                var csvPath = Resources.ZipFileName;
-                ftpUtil.DeleteFile(csvPath);
-                logger.Debug(Resources.MessageDeleteiPhoneFile + "(" + csvPath + ")");
+                var zipFileName = Resources.ZipFileName;
+                ftpUtil.DeleteFile(zipFileName);
+                logger.Debug(Resources.MessageDeleteiPhoneFile + "(" + zipFileName + ")");
             }
             catch (WebException e)
             {
