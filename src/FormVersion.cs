@@ -162,7 +162,7 @@ namespace BCTP
 				// Both points share y=0, so colour does not change vertically.
 				grad = new System.Drawing.Drawing2D.LinearGradientBrush(
 					new System.Drawing.Point(0, 0),
-					new System.Drawing.Point((int)(pictureBox1.Width), 0),
+					new System.Drawing.Point(pictureBox1.Width, 0),
 					Color.FromArgb(57, 147, 233),
 					Color.White);
 

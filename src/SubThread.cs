@@ -30,8 +30,7 @@ namespace BCTP
         {
             if (File.Exists(imageFileName))
             {
-                String extTmp = "";
-                extTmp = Path.GetExtension(imageFileName).ToLower();
+                String extTmp = Path.GetExtension(imageFileName).ToLower();
                 // TIFF files skip the Bitmap constructor and go straight to the native loader. Any
                 // other file that the Bitmap constructor rejects also falls back to the native
                 // loader.

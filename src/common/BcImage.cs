@@ -20,7 +20,7 @@ namespace BCTP.common
         private void CreateBCBaseImage()
         {
             //ベースイメージ作成(結果格納Bitmap:サイズ546x330px)
-            img = new Bitmap(546, 330);
+            img = new Bitmap((int)BCSize.viewBCWidth, (int)BCSize.viewBCHeight);
             // The white fill and 2 px frame are drawn before any text, so text drawn later sits on
             // top of the frame.
             Graphics image_g = Graphics.FromImage(img);

@@ -78,7 +78,7 @@ namespace BCTP.common
                 KeepBmp.RotateFlip(RotateFlipType.Rotate90FlipNone);
             }
 
-            CnvBmp = new Bitmap(KeepBmp, 251, 416);
+            CnvBmp = new Bitmap(KeepBmp, (int)BCSize.transferBCWidth, (int)BCSize.transferBCHeight);
             // The source bitmap is disposed before saving, because GDI+ keeps the file locked
             // while the bitmap is open and the save writes to that same path.
             KeepBmp.Dispose();
@@ -97,11 +97,11 @@ namespace BCTP.common
             // A square image takes the portrait branch and becomes 330x546.
             if (SrcBmp.Width > SrcBmp.Height)
             {
-                ResizeImage = new Bitmap(SrcBmp, 546, 330);
+                ResizeImage = new Bitmap(SrcBmp, (int)BCSize.viewBCWidth, (int)BCSize.viewBCHeight);
             }
             else
             {
-                ResizeImage = new Bitmap(SrcBmp, 330, 546);
+                ResizeImage = new Bitmap(SrcBmp, (int)BCSize.viewBCHeight, (int)BCSize.viewBCWidth);
             }
             return ResizeImage;
         }

@@ -178,9 +178,7 @@ namespace BCTP.common
                 //ファイルが存在しない
                 return returnValue;
             }
-            String extTmp = "";
-
-            extTmp = Path.GetExtension(srcFilePath).ToLower();
+            String extTmp = Path.GetExtension(srcFilePath).ToLower();
             if (extTmp == TIFF_EXP1 || extTmp == TIFF_EXP2)
             {
                 if (Tif2Bmp(srcFilePath, destFilePath) == 0)

@@ -108,7 +108,7 @@ namespace BCTP.console
         {
             Hashtable options = ParseOptions();
             
-            String csvPath = ((string)options["csv"]);
+            String csvPath = (string)options["csv"];
             String appName = (string)options["n"];
             String version = (string)options["v"];
             List<BcInfo> workList;

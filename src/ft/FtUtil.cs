@@ -51,23 +51,20 @@ namespace BCTP.ft
             // 転送処理を実施
             try 
             {
-                String fileName = Path.GetFileName(filePath);
                 // Cancellation is checked only once, before copying; once started, the copy runs
                 // to the end.
                 if (backgroundWorker.CancellationPending)
                 {
                     return false;
                 }
-                String uploadDir = uploadDirPath;
-                String uploadUri = uploadDir + fileName;
                 // 87 and 93 are fixed marks; nothing is reported while the copy runs.
                 backgroundWorker.ReportProgress(87);
 
                 // 転送処理実行してもらう
                 backgroundWorker.ReportProgress(93);
-                // The contents of filePath go straight into uploadDir, not into a subfolder named
-                // after filePath.
-                CopyDirectory(filePath, uploadDir, true);
+                // The contents of filePath go straight into uploadDirPath, not into a subfolder
+                // named after filePath.
+                CopyDirectory(filePath, uploadDirPath, true);
             }
             catch (Exception e)
             {

@@ -808,8 +808,7 @@ namespace BCTP.ftp
         /// </summary>
         /// <returns>IPアドレス文字列</returns>
         private String MakeIpAddressStr() {
-            string rtn = txtIp1.Text.Trim() + "." + txtIp2.Text.Trim() + "." + txtIp3.Text.Trim() + "." + txtIp4.Text.Trim();
-            return rtn;
+            return txtIp1.Text.Trim() + "." + txtIp2.Text.Trim() + "." + txtIp3.Text.Trim() + "." + txtIp4.Text.Trim();
         }
 
         /// <summary>
@@ -908,8 +907,7 @@ namespace BCTP.ftp
                     //表画像の書き出し
                     bcImageOperation.ConvBCImage(image1);
 
-                    string dstFileName = "";
-                    dstFileName = image1 + BCTP.Properties.Resources.BCImageExtension;
+                    string dstFileName = image1 + BCTP.Properties.Resources.BCImageExtension;
                     // File.Move throws if the target exists, so any earlier file of that name is
                     // deleted first.
                     if (File.Exists(dstFileName)) File.Delete(dstFileName);
