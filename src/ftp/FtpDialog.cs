@@ -822,10 +822,10 @@ namespace BCTP.ftp
             if (folderBrowserDialog1.ShowDialog() == DialogResult.OK)
             {
                 savePath = folderBrowserDialog1.SelectedPath;
-                // A path ending in the separator ("\" on Windows, "/" under Mono) is a drive root, so
-                // a "BCHolder" subfolder is used: "C:\" becomes "C:\BCHolder\". Any other folder is
-                // used as is: "D:\Cards" becomes "D:\Cards\". Cancelling the dialog returns "", which
-                // the caller treats as no save.
+                // A path ending in the separator ("\" on Windows, "/" under Mono) is a drive root,
+                // so a "BCHolder" subfolder is used: "C:\" becomes "C:\BCHolder\". Any other folder
+                // is used as is: "D:\Cards" becomes "D:\Cards\". Cancelling the dialog returns "",
+                // which the caller treats as no save.
                 if (savePath.Substring(savePath.Length - 1).Equals(Path.DirectorySeparatorChar.ToString()))
                 {
                     savePath = savePath + "BCHolder" + Path.DirectorySeparatorChar;

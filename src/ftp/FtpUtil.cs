@@ -227,8 +227,8 @@ namespace BCTP.ftp
             }
 
             IPAddress ipAddress;
-            // TryParse also accepts IPv6 addresses. It reads an IPv4 address of fewer than four parts
-            // as well ("192.168.1" as 192.168.0.1), so such input is refused here.
+            // TryParse also accepts IPv6 addresses. It reads an IPv4 address of fewer than four
+            // parts as well ("192.168.1" as 192.168.0.1), so such input is refused here.
             return IPAddress.TryParse(str, out ipAddress)
                 && (ipAddress.AddressFamily != System.Net.Sockets.AddressFamily.InterNetwork || str.Split('.').Length == 4);
         }
