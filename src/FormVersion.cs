@@ -153,9 +153,9 @@ namespace BCTP
 			System.Drawing.Drawing2D.LinearGradientBrush grad = null;
 			try
 			{
-				// Paint what is still pending first (Windows paints before the timer, Mono after), so
-				// a late paint of the picture box does not clear the header drawn here.
-				pictureBox1.Update();
+				// Handle the pending messages first (Windows paints before the timer, Mono after), so
+				// a late paint of the form or the picture box does not clear the header drawn here.
+				Application.DoEvents();
 				g = pictureBox1.CreateGraphics();
 
 				// Horizontal gradient, blue at x=0 fading to white at pictureBox1's right edge.
